@@ -70,5 +70,12 @@ namespace BootStick
                 throw new Exception(Res.format("RES_ERR_LANG", id), ex);
             }
         }
+        /// <summary>
+        /// Gibt den Text <paramref name="id" /> mit eingesetzten <paramref name="args" /> zurück.
+        /// </summary>
+        public static string format(string id, params object[] args)
+        {
+            return String.Format(get(id), args);
+        }
     }
 }

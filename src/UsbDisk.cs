@@ -77,6 +77,20 @@ namespace BootStick
                 throw new Exception(Res.format("USB_ERR_WIPE", path, result, err));
             }
         }
+        /// <summary>
+        /// Liest Modell, Größe und PnP-ID des Laufwerks neu aus WMI.
+        /// </summary>
+        public void refresh()
+        {
+            ManagementObjectSearcher drives = new ManagementObjectSearcher(String.Format(
+                "SELECT * FROM Win32_DiskDrive WHERE DeviceID = '{0}'", deviceID.Replace("\\", "\\\\")));
+            foreach(ManagementObject drive in drives.Get())
+            {
+                model = (string)drive["Model"];
+                size = (UInt64)drive["Size"];
+                pnpID = (string)drive["PNPDeviceID"];
+            }
+        }
         public override string ToString()
         {
             return Res.format("USB_REPR", path, model, size >> 20);

@@ -14,6 +14,28 @@ namespace BootStick
         private void Destruct()
         {
         }
+        /// <summary>
+        /// Füllt <see cref="disks" /> neu mit den USB-Laufwerken, die einen
+        /// Datenträger mit Laufwerksbuchstaben tragen.
+        /// </summary>
+        public void build()
+        {
+            disks.Clear();
+            ManagementObjectSearcher drives = new ManagementObjectSearcher(
+                "SELECT * FROM Win32_DiskDrive WHERE InterfaceType = 'USB'");
+            foreach(ManagementObject drive in drives.Get())
+            {
+                foreach(ManagementObject partition in drive.GetRelated("Win32_DiskPartition"))
+                {
+                    foreach(ManagementObject logical in partition.GetRelated("Win32_LogicalDisk"))
+                    {
+                        disks.Add(new UsbDisk((string)drive["DeviceID"], (string)drive["Model"],
+                                              (UInt64)drive["Size"], (string)drive["PNPDeviceID"],
+                                              (sbyte)((string)logical["Name"])[0]));
+                    }
+                }
+            }
+        }
         public UsbDisk by_letter(sbyte letter)
         {
             foreach(UsbDisk disk in disks)

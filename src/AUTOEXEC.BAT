@@ -1,0 +1,4 @@
+@ECHO OFF
+PROMPT $P$G
+PATH=\
+ECHO FreeDOS, started from a BootStick stick.
