@@ -134,7 +134,7 @@ namespace BootStick
                         {
                             disk.format();
                             disk.refresh();
-                            DriveInfo drive = new DriveInfo(disk.path);
+                            DriveInfo drive = new DriveInfo(Path.GetFullPath(disk.path));
                             if(!drive.IsReady)
                             {
                                 MessageBox.Show(Res.format("MSG_DRIVE_NOT_READY", disk.path),
