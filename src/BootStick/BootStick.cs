@@ -94,7 +94,7 @@ namespace BootStick
           }
         }
         object[] args = new object[ 1 ];
-        args[ 0 ] = letter;
+        args[ 0 ] = (char)letter;
         throw new Exception( Res.format( "ARGS_ERR_LETTER", args ) );
       }
     }
