@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Resources;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Management;
 using Microsoft.Win32;
 using System.ComponentModel;
@@ -455,7 +454,7 @@ namespace BootStick
       }
     }
 
-    protected override void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
+    protected override void Dispose( bool disposing )
     {
       if ( disposing )
       {
@@ -488,7 +487,7 @@ namespace BootStick
       this.rstream = typeof( ResourceFile ).Assembly.GetManifestResourceStream( name );
     }
 
-    protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] bool disposing )
+    protected virtual void Dispose( bool disposing )
     {
       if ( disposing )
       {

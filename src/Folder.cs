@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 namespace BootStick
 {
     public class Folder
@@ -80,7 +79,6 @@ namespace BootStick
         /// Gibt zurück ob <paramref name="this" /> leer ist.
         /// </summary>
         /// <returns>Wenn <paramref name="this" /> leer ist, <code>true</code>.</returns>
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool empty()
         {
             return Directory.GetFileSystemEntries(dir.FullName).Length == 0;

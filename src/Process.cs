@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 namespace BootStick
 {
@@ -34,12 +33,10 @@ namespace BootStick
         /// </summary>
         public bool backup
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return this._backup;
             }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 this._backup = value;
@@ -50,12 +47,10 @@ namespace BootStick
         /// </summary>
         public bool fdos
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return this._fdos;
             }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 this._fdos = value;
@@ -66,12 +61,10 @@ namespace BootStick
         /// </summary>
         public bool format
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return this._format;
             }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 this._format = value;

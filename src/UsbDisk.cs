@@ -95,7 +95,7 @@ namespace BootStick
         {
             return Res.format("USB_REPR", path, model, size >> 20);
         }
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if(disposing)
             {

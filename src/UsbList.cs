@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Management;
-using System.Runtime.InteropServices;
 namespace BootStick
 {
     public class UsbList : IDisposable
@@ -47,7 +46,7 @@ namespace BootStick
             }
             return null;
         }
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if(disposing)
             {
