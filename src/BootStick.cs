@@ -50,7 +50,7 @@ namespace BootStick
         this.process = process;
         this.about = null;
         this.chkKeep.Enabled = process.format;
-        this.chkKeep.Checked = ( process.backup && process.format ) ? true : false;
+        this.chkKeep.Checked = process.backup && process.format;
         this.btnAbout.Text = Res.get( "UI_ABOUT" );
         this.btnFormat.Text = Res.get( "UI_FORMAT" );
         this.btnRefresh.Text = Res.get( "UI_REFRESH" );
@@ -86,15 +86,13 @@ namespace BootStick
         {
           if ( this.usbs.disks[ i ].letter == letter )
           {
-            this.select( (uint)i );
+            this.select( i );
             this.cbxSticks.Enabled = false;
             this.btnRefresh.Enabled = false;
             return;
           }
         }
-        object[] args = new object[ 1 ];
-        args[ 0 ] = (char)letter;
-        throw new Exception( Res.format( "ARGS_ERR_LETTER", args ) );
+        throw new Exception( Res.format( "ARGS_ERR_LETTER", (char)letter ) );
       }
     }
 
@@ -300,8 +298,7 @@ namespace BootStick
       if ( base.InvokeRequired )
       {
         // On another thread, need to pass this to main thread.
-        object[] _progress = { progress, step };
-        base.BeginInvoke( new Process.ProgressCallback( this.progress ), _progress );
+        base.BeginInvoke( new Process.ProgressCallback( this.progress ), progress, step );
         return;
       }
 
@@ -327,8 +324,7 @@ namespace BootStick
     {
       if ( base.InvokeRequired )
       {
-        object[] _result = { result };
-        base.BeginInvoke( new AsyncCallback( this.end_process ), _result );
+        base.BeginInvoke( new AsyncCallback( this.end_process ), result );
         return;
       }
 
@@ -348,9 +344,7 @@ namespace BootStick
       }
       catch ( Exception err )
       {
-        object[] args = new object[1];
-        args[0]       = err.Message;
-        message       = Res.format( "MSG_FORMAT_FAIL", args );
+        message       = Res.format( "MSG_FORMAT_FAIL", err.Message );
         title         = Res.get( "MSG_TITLE_FORMAT_FAIL" );
         exception     = err;
       }
@@ -374,10 +368,10 @@ namespace BootStick
       this.btnRefresh_Click( null, null );
     }
 
-    private void select( uint index )
+    private void select( int index )
     {
       // Update the selection of drives.
-      this.cbxSticks.SelectedIndex = (int)index;
+      this.cbxSticks.SelectedIndex = index;
       if ( this.cbxSticks.SelectedIndex != -1 )
       {
         this.btnFormat.Enabled = true;
@@ -401,7 +395,7 @@ namespace BootStick
     private void cbxSticks_SelectedValueChanged( object sender, EventArgs e )
     {
       // Pass this to function; index updated from wrong scope.
-      this.select( (uint)this.cbxSticks.SelectedIndex );
+      this.select( this.cbxSticks.SelectedIndex );
     }
 
     private void btnFormat_Click( object sender, EventArgs e )
@@ -441,7 +435,7 @@ namespace BootStick
       // Otherwise, clear the selection.
       int index = ( this.cbxSticks.Items.Count == 1 ) ? 0 : -1;
 
-      this.select( (uint)index );
+      this.select( index );
     }
 
     private void btnAbout_Click( object sender, EventArgs e )
@@ -570,11 +564,7 @@ namespace BootStick
       }
       catch ( Exception e )
       {
-        object[] args = new object[3];
-        args[0]       = this.name;
-        args[1]       = path;
-        args[2]       = e.Message;
-        throw new Exception( Res.format( "RES_ERR_COPY", args ), e );
+        throw new Exception( Res.format( "RES_ERR_COPY", this.name, path, e.Message ), e );
       }
 
       finally

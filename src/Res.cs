@@ -28,7 +28,6 @@ namespace BootStick
                     str = typeof(Res).Assembly.GetManifestResourceStream("glob.xml");
                 }
                 load(str);
-                str = null;
                 str = typeof(Res).Assembly.GetManifestResourceStream("glob.doc." + lang + ".xml");
                 if (str == null)
                 {

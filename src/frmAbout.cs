@@ -41,10 +41,9 @@ namespace BootStick
         }
         private void Destruct()
         {
-            System.ComponentModel.Container container = this.components;
-            if(container != null)
+            if(this.components != null)
             {
-                container.Dispose();
+                this.components.Dispose();
             }
         }
         private void InitializeComponent()
