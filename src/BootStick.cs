@@ -41,7 +41,7 @@ namespace BootStick
     // Methods
     public frmBootStick( Process process )
     {
-      bool flag = false;
+      bool constructed = false;
       try
       {
         this.InitializeComponent();
@@ -66,11 +66,11 @@ namespace BootStick
         this.ttBootStick.SetToolTip( this.cbxSticks, Res.get( "TT_STICKS" ) );
         this.ttBootStick.SetToolTip( this.chkKeep, Res.get( "TT_BACKUP" ) );
         this.btnRefresh_Click( null, null );
-        flag = true;
+        constructed = true;
       }
       finally
       {
-        if ( !flag )
+        if ( !constructed )
         {
           base.Dispose( true );
         }

@@ -30,23 +30,23 @@ namespace BootStick
         /// <param name="dst">Pfad der Zielverzeichnis.</param>
         public void copy(string dst)
         {
-            string backup = dir.FullName;
-            int basestr = backup.Length;
-            if(backup[basestr - 1] != Path.DirectorySeparatorChar)
+            string source = dir.FullName;
+            int base_length = source.Length;
+            if(source[base_length - 1] != Path.DirectorySeparatorChar)
             {
-                basestr += 1;
+                base_length += 1;
             }
-            string[] directories = Directory.GetDirectories(backup, "*", SearchOption.AllDirectories);
+            string[] directories = Directory.GetDirectories(source, "*", SearchOption.AllDirectories);
             for(int i = 0; i < directories.Length; i++)
             {
                 string str = directories[i];
-                Directory.CreateDirectory(Path.Combine(dst, str.Substring(basestr)));
+                Directory.CreateDirectory(Path.Combine(dst, str.Substring(base_length)));
             }
-            string[] files = Directory.GetFiles(backup, "*.*", SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(source, "*.*", SearchOption.AllDirectories);
             for(int i = 0; i < files.Length; i++)
             {
                 string str = files[i];
-                File.Copy(str, Path.Combine(dst, str.Substring(basestr)), true);
+                File.Copy(str, Path.Combine(dst, str.Substring(base_length)), true);
             }
         }
         /// <summary>

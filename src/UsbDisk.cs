@@ -60,9 +60,9 @@ namespace BootStick
             uint result = Module1.CreatePartitionAndFormatFAT32(cDeviceId, letter);
             if(result != 0)
             {
-                sbyte* err2 = Module1.sTranslateLastError(result);
-                string err = new String(err2);
-                Module1.LocalFree(err2);
+                sbyte* cErr = Module1.sTranslateLastError(result);
+                string err = new String(cErr);
+                Module1.LocalFree(cErr);
                 throw new Exception(Res.format("USB_ERR_FORMAT", path, result, err));
             }
         }
@@ -71,9 +71,9 @@ namespace BootStick
             uint result = Module1.WipeMBR(cDeviceId);
             if(result != 0)
             {
-                sbyte* err2 = Module1.sTranslateLastError(result);
-                string err = new String(err2);
-                Module1.LocalFree(err2);
+                sbyte* cErr = Module1.sTranslateLastError(result);
+                string err = new String(cErr);
+                Module1.LocalFree(cErr);
                 throw new Exception(Res.format("USB_ERR_WIPE", path, result, err));
             }
         }

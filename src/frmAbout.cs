@@ -25,15 +25,15 @@ namespace BootStick
         }
         public frmAbout()
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 this.InitializeComponent();
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if(!flag)
+                if(!constructed)
                 {
                     base.Dispose(true);
                 }
